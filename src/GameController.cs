@@ -226,6 +226,8 @@ public class GameController : MonoBehaviour
     {
         this.gameMode = gameMode;
         gameState = STATE.Running;
+        // A goal still lit from the last round stays lit, so its reaction time runs from this start.
+        stopwatch.Restart();
         if(gameMode == MODE.Timed)
         {
             timerObject.SetActive(true);
