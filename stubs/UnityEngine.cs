@@ -103,7 +103,7 @@ namespace UnityEngine
         /// <summary>
         /// The host's physics step: moves the body by its velocity over one frame
         /// </summary>
-        public void Step() => gameObject.transform.position += velocity * Time.deltaTime;
+        public void Step() => transform.position += velocity * Time.deltaTime;
     }
 
     /// <summary>
