@@ -123,8 +123,8 @@ public class GameController : MonoBehaviour
             {
                 ground.GetComponent<Renderer>().material = groundMaterial;
             }
-            // A new target is chosen only after a hit clears goalSelected; the stopwatch starts
-            // here, so reaction time runs from when the target turns red.
+            // A new target is chosen only after a hit or Restart clears goalSelected; the stopwatch
+            // starts here, so reaction time runs from when the target turns red.
             if (!goalSelected)
             {
                 randomGoal = GetRandomGoal();
@@ -226,8 +226,6 @@ public class GameController : MonoBehaviour
     {
         this.gameMode = gameMode;
         gameState = STATE.Running;
-        // A goal still lit from the last round stays lit, so its reaction time runs from this start.
-        stopwatch.Restart();
         if(gameMode == MODE.Timed)
         {
             timerObject.SetActive(true);
@@ -252,6 +250,10 @@ public class GameController : MonoBehaviour
         numCorrect = 0;
         numIncorrect = 0;
         avgTime = 0;
+        // A goal still lit when the last round ended goes back to its own material, so the next
+        // round lights a new one and times it from then.
+        SetColor(randomGoal, "Original");
+        goalSelected = false;
         gameState = STATE.Start;
         startTime = DateTime.Now;
         newTime = startTime.AddMilliseconds(GetRandomNumber());

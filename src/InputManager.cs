@@ -64,7 +64,11 @@ public class InputManager : MonoBehaviour
         else if (controller.GetState() == GameController.STATE.End)
         {
             if (Input.GetButtonDown("Triangle"))
+            {
+                // Strokes typed before the round ended must not count toward the next round's code.
+                keyStroke = "";
                 controller.Restart();
+            }
         }
         if(Input.GetButtonDown("Share") || Input.GetButtonDown("Escape"))
         {

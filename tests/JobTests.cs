@@ -143,12 +143,13 @@ public class JobTests
     public void TriangleRestartsWithTheFiguresCleared()
     {
         Scene scene = Round("Square");
-        Type(scene, Other(Lit(scene)));
+        Type(scene, Other(Lit(scene)) + "L");
         End(scene);
         scene.Frame("Triangle");
         Assert.Equal(GameController.STATE.Start, scene.game.GetState());
         Assert.True(scene.game.startScreen.activeSelf);
         Assert.False(scene.game.endScreen.activeSelf);
+        Assert.Empty(scene.Lit());
         scene.Frame("wait 1");
         scene.Frame("Square");
         scene.Frame("");
@@ -178,10 +179,12 @@ public class JobTests
         scene.Frame("LeftStickX=1 LeftStickY=0.5 RightStickX=1");
         scene.Frame("");
         Rigidbody body = scene.robot.GetComponent<Rigidbody>();
+        RobotController driver = scene.robot.GetComponent<RobotController>();
         Vector3 position = scene.robot.transform.position;
         Assert.True(body.velocity.x > 0);
         Assert.Equal(-2 * body.velocity.z, body.velocity.x, 3);
         Assert.True(body.angularVelocity.y > 0);
+        Assert.Equal(body.velocity.x / driver.moveForce, body.angularVelocity.y / driver.rotateForce, 6);
         Assert.True(position.x > 0);
         Assert.Equal(position + new Vector3(0, 8.39f, -10), scene.camera.transform.position);
         Assert.Equal(rotation, scene.camera.transform.rotation);
