@@ -171,7 +171,7 @@ public class InputManager : MonoBehaviour
     {
         int grid = 0;
         int column = 0;
-        int day = 0;
+        int row = 0;
 
         // First stroke picks the grid: L is 0, U or D is 1, R is 2.
         grid = (keyStroke[0] == 'U' || keyStroke[0] == 'D') ? 1 
@@ -183,10 +183,10 @@ public class InputManager : MonoBehaviour
                : 0;
 
         // Third stroke picks the row with a different mapping: U is 0, L or R is 1, D is 2.
-        day = (keyStroke[2] == 'L' || keyStroke[2] == 'R') ? 1 
+        row = (keyStroke[2] == 'L' || keyStroke[2] == 'R') ? 1 
             : (keyStroke[2] == 'D') ? 2
             : 0;
 
-        controller.SelectGoal(grid, column, day);
+        controller.SelectGoal(grid, column, row);
     }
 }
